@@ -1,0 +1,10 @@
+namespace QuadeRia.Controls.Charting
+{
+    /// <summary>
+    /// 坐标轴位置
+    /// </summary>
+    public enum AxisLocation
+    {
+        Top, Bottom, Left, Right
+    }
+}

@@ -1,0 +1,7 @@
+namespace QuadeRia.Controls.Charting
+{
+    public enum Edge
+    {
+        Center, Left, Top, Right, Bottom
+    }
+}
