@@ -7,7 +7,6 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using QuadeRia.Controls.Annotations;
 using QuadeRia.Common.Utils;
 
 namespace QuadeRia.Controls.Charting

@@ -55,7 +55,7 @@ namespace QuadeRia.Controls.Charting
             if (TotalLength == 0 || Range.HasData==false)
                 return 0;
 
-            if (base.Orientation == System.Windows.Controls.Orientation.Horizontal)
+            if (base.Orientation == AxisOrientation.X)
             {
                 return Range.Minimum + ((Range.Maximum - Range.Minimum)*position)/TotalLength;
             }
