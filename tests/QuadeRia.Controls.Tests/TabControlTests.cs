@@ -56,6 +56,8 @@ namespace QuadeRia.Controls.Tests
         [Fact]
         public void DroppingTabOnAnotherSwapsThemAndSelectsDragged()
         {
+            tabs.SelectedTabPage = b;
+
             tabs.Drop(a, TabOf(c));
 
             Assert.Equal("CBA", Order());

@@ -137,7 +137,7 @@ namespace QuadeRia.Controls.Tests
             view.FocusedRowHandle = 2;
 
             view.FocusedRowHandle = GridControl.InvalidRowHandle;
-            grid.Focus();
+            grid.RaiseEnter();
 
             Assert.Equal(int.MinValue, view.FocusedRowHandle);
             Assert.Equal(0, view.TopRowIndex);

@@ -28,6 +28,11 @@ namespace QuadeRia.Controls.Tests
         {
             OnMouseUp(new MouseEventArgs(button, 1, point.X, point.Y, 0));
         }
+
+        public void RaiseEnter()
+        {
+            OnEnter(EventArgs.Empty);
+        }
     }
 
     /// <summary>Shows a control in a form on the screen, as a program does.</summary>
