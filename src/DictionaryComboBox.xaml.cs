@@ -231,7 +231,15 @@ namespace QuadeRia.Controls
             var str = e.NewValue as string;
             if (string.IsNullOrEmpty(str))
                 str = "";
-            str.Split('^');
+            var keys = str.Split('^');
+            dcb.IsAllowRefreshValue = false;
+            for (var i = 0; i < dcb.ComboBox.Items.Count; i++)
+            {
+                var item = dcb.ComboBox.ItemContainerGenerator.ContainerFromIndex(i) as System.Windows.Controls.ComboBoxItem;
+                foreach (var box in ViewHelper.EnumWPFChildObject<DictComboboxCheckBox>(item, false, true))
+                    box.IsChecked = keys.Contains(box.BindKey);
+            }
+            dcb.IsAllowRefreshValue = true;
         }
         /// <summary>
         /// Acts only when items exist, SelectedValuePath is set, SelectedValue is non-empty and the
