@@ -77,10 +77,5 @@ namespace DevExpress.XtraGrid.Views.BandedGrid.Drawing
             : base(view)
         {
         }
-
-        public new BandedGridView View
-        {
-            get { return (BandedGridView)base.View; }
-        }
     }
 }

@@ -15,12 +15,6 @@ namespace DevExpress.XtraGrid.Views.Base
     /// <summary>The look a view paints in; its painter is made for it.</summary>
     public class ViewPaintStyle
     {
-        public ViewPaintStyle(string name)
-        {
-            Name = name;
-        }
-
-        public string Name { get; private set; }
     }
 
     public abstract class BaseViewPainter
@@ -46,7 +40,7 @@ namespace DevExpress.XtraGrid.Views.Base
 
         protected BaseView()
         {
-            PaintStyle = new ViewPaintStyle("Flat");
+            PaintStyle = new ViewPaintStyle();
         }
 
         public GridControl GridControl { get; internal set; }
@@ -205,11 +199,6 @@ namespace DevExpress.XtraGrid.Views.Base
         }
 
         public GraphicsCache Cache { get; private set; }
-
-        public Graphics Graphics
-        {
-            get { return Cache.Graphics; }
-        }
 
         public int RowHandle { get; private set; }
 

@@ -78,13 +78,6 @@ namespace DevExpress.XtraGrid.Columns
             get { return this.FirstOrDefault(c => c.FieldName == fieldName); }
         }
 
-        public GridColumn AddField(string fieldName)
-        {
-            var column = new GridColumn { FieldName = fieldName, Caption = fieldName };
-            Add(column);
-            return column;
-        }
-
         protected override void InsertItem(int index, GridColumn item)
         {
             item.View = view;
