@@ -8,19 +8,11 @@ namespace QuadeRia.Common
     public static class CommonDispatcher
     {
         /// <summary>
-        /// 当前 Application 的界面线程调度器；没有 Application 时为调用线程的调度器
+        /// 当前 Application 的界面线程调度器
         /// </summary>
         public static System.Windows.Threading.Dispatcher Dispatcher
         {
-            get
-            {
-                Application app = Application.Current;
-                if (app != null)
-                {
-                    return app.Dispatcher;
-                }
-                return System.Windows.Threading.Dispatcher.CurrentDispatcher;
-            }
+            get { return Application.Current.Dispatcher; }
         }
     }
 }

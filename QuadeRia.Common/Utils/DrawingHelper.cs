@@ -22,10 +22,6 @@ namespace QuadeRia.Common.Utils
         /// </summary>
         public static void DrawText(DrawingContext drawingContext, TextBlock textBlock, Point origin)
         {
-            if (textBlock == null || string.IsNullOrEmpty(textBlock.Text))
-            {
-                return;
-            }
             var typeface = new Typeface(textBlock.FontFamily, textBlock.FontStyle, textBlock.FontWeight, textBlock.FontStretch);
             var formattedText = new FormattedText(textBlock.Text, CultureInfo.CurrentCulture, textBlock.FlowDirection,
                 typeface, textBlock.FontSize, textBlock.Foreground, VisualTreeHelper.GetDpi(textBlock).PixelsPerDip);
