@@ -28,7 +28,7 @@ namespace GridDemo
         {
             Application.EnableVisualStyles();
 
-            var tabs = new QuadeRia.Controls.TabControl.TabControl { Dock = DockStyle.Fill, AllowSortTabByDrag = true };
+            var tabs = new QuadeRia.Controls.TabControl.TabControl { Dock = DockStyle.Fill, AllowDrop = true, AllowSortTabByDrag = true };
             AddPage(tabs, CreateGridForm("委托", new WPFGridView()));
             AddPage(tabs, CreateGridForm("持仓", new WPFAdvBandedGridView()));
 
