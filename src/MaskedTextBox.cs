@@ -416,7 +416,7 @@ namespace QuadeRia.Controls
 
         public static readonly DependencyProperty IsKeyBoardEditProperty =
              DependencyProperty.Register(
-              "IsKeyBoard",
+              "IsKeyBoardEdit",
               typeof(bool),
               typeof(MaskedTextBox),
               new FrameworkPropertyMetadata(false,

@@ -7,7 +7,7 @@ namespace QuadeRia.Controls
     public class NumericUpDown : Control
     {
         public delegate void RoutedUpDownEventHandler(object sender, RoutedUpDownEventArgs e);
-        public event RoutedPropertyChangedEventHandler<OpMode> UpDown
+        public event RoutedUpDownEventHandler UpDown
         {
             add { AddHandler(UpDownEvent, value); }
             remove { RemoveHandler(UpDownEvent, value); }

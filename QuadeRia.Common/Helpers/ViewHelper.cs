@@ -166,8 +166,7 @@ namespace QuadeRia.Common.Helpers
         }
 
         /// <summary>
-        /// 在 [minFontSize, maxFontSize] 中找出让文字放得进 bounds（扣除 padding）的最大字号，
-        /// 按 0.5 取整；任何字号都放不下时返回 minFontSize
+        /// 在 [minFontSize, maxFontSize] 中找出让文字放得进 bounds（扣除 padding）的 0.5 格上的最大字号；任何字号都放不下时返回 minFontSize
         /// </summary>
         public static double CalculateFontSize(double maxFontSize, double minFontSize, string text,
             FontFamily fontFamily, FontStyle fontStyle, FontWeight fontWeight, FontStretch fontStretch,
@@ -196,13 +195,13 @@ namespace QuadeRia.Common.Helpers
             {
                 return minFontSize;
             }
-            // 字越大占的地方越大，二分查找：low 总是放得下，high 总是放不下
-            double low = minFontSize;
-            double high = maxFontSize;
-            while (high - low > 0.5)
+            // 字越大占的地方越大，在 0.5 的格上二分查找（以半号计）：low / 2 总是放得下，high / 2 总是放不下
+            int low = (int)Math.Floor(minFontSize * 2);
+            int high = (int)Math.Ceiling(maxFontSize * 2);
+            while (high - low > 1)
             {
-                double middle = (low + high) / 2;
-                if (Fits(text, typeface, middle, width, height))
+                int middle = (low + high) / 2;
+                if (Fits(text, typeface, middle / 2.0, width, height))
                 {
                     low = middle;
                 }
@@ -211,7 +210,7 @@ namespace QuadeRia.Common.Helpers
                     high = middle;
                 }
             }
-            return Math.Max(minFontSize, Math.Floor(low * 2) / 2);
+            return Math.Max(minFontSize, low / 2.0);
         }
 
         private static bool Fits(string text, Typeface typeface, double fontSize, double width, double height)

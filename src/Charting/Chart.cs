@@ -40,7 +40,7 @@ namespace QuadeRia.Controls.Charting
 
         void ChartAreaChildren_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            if (e.NewItems != null)
+            if (e.NewItems != null && ChartArea == null)
             {
                 foreach (var item in e.NewItems)
                 {
