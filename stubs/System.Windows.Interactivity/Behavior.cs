@@ -10,13 +10,7 @@ namespace System.Windows.Interactivity
     /// </summary>
     public abstract class Behavior : Freezable
     {
-        private readonly Type _associatedType;
         private DependencyObject _associatedObject;
-
-        internal Behavior(Type associatedType)
-        {
-            _associatedType = associatedType;
-        }
 
         protected DependencyObject AssociatedObject
         {
@@ -25,23 +19,8 @@ namespace System.Windows.Interactivity
 
         internal void Attach(DependencyObject dependencyObject)
         {
-            if (dependencyObject == _associatedObject)
-            {
-                return;
-            }
-            if (_associatedObject != null)
-            {
-                throw new InvalidOperationException("The behavior is already attached to another object.");
-            }
-            if (dependencyObject != null && !_associatedType.IsInstanceOfType(dependencyObject))
-            {
-                throw new InvalidOperationException(string.Format("The behavior can only be attached to a {0}.", _associatedType.Name));
-            }
             _associatedObject = dependencyObject;
-            if (dependencyObject != null)
-            {
-                OnAttached();
-            }
+            OnAttached();
         }
 
         internal void Detach()
@@ -73,11 +52,6 @@ namespace System.Windows.Interactivity
     /// </summary>
     public abstract class Behavior<T> : Behavior where T : DependencyObject
     {
-        protected Behavior()
-            : base(typeof(T))
-        {
-        }
-
         protected new T AssociatedObject
         {
             get { return (T)base.AssociatedObject; }

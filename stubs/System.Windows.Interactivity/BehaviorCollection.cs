@@ -23,14 +23,6 @@ namespace System.Windows.Interactivity
 
         internal void Attach(DependencyObject dependencyObject)
         {
-            if (dependencyObject == AssociatedObject)
-            {
-                return;
-            }
-            if (AssociatedObject != null)
-            {
-                throw new InvalidOperationException("The behaviors are already attached to another object.");
-            }
             AssociatedObject = dependencyObject;
             foreach (Behavior behavior in this)
             {

@@ -48,7 +48,6 @@ namespace DevExpress.XtraGrid.Views.Card
         {
             AllowExpandCollapse = true;
             AutoFocusNewCard = true;
-            AutoHorzWidth = false;
             Sizeable = true;
         }
 

@@ -66,14 +66,12 @@ namespace DevExpress.XtraGrid.Views.Grid
     {
         private readonly List<int> visibleRows = new List<int>();
         private readonly List<GroupRowInfo> groupRows = new List<GroupRowInfo>();
-        private readonly GridOptionsView optionsView;
-        private readonly GridOptionsCustomization optionsCustomization;
         private readonly GridViewInfo viewInfo;
 
         public GridView()
         {
-            optionsView = CreateOptionsView();
-            optionsCustomization = CreateOptionsCustomization();
+            OptionsView = CreateOptionsView();
+            OptionsCustomization = CreateOptionsCustomization();
             OptionsBehavior = new GridOptionsBehavior();
             OptionsDetail = new GridOptionsDetail();
             PaintAppearance = new GridViewAppearances();
@@ -87,17 +85,11 @@ namespace DevExpress.XtraGrid.Views.Grid
 
         public event PopupMenuShowingEventHandler PopupMenuShowing;
 
-        public GridOptionsView OptionsView
-        {
-            get { return optionsView; }
-        }
+        public GridOptionsView OptionsView { get; private set; }
 
         public GridOptionsBehavior OptionsBehavior { get; private set; }
 
-        public GridOptionsCustomization OptionsCustomization
-        {
-            get { return optionsCustomization; }
-        }
+        public GridOptionsCustomization OptionsCustomization { get; private set; }
 
         public GridOptionsDetail OptionsDetail { get; private set; }
 

@@ -124,8 +124,6 @@ namespace DevExpress.XtraGrid.Views.Grid
     {
         public GridOptionsBehavior()
         {
-            AllowIncrementalSearch = false;
-            AutoExpandAllGroups = false;
             AutoUpdateTotalSummary = true;
             SmartVertScrollBar = true;
         }
@@ -179,8 +177,6 @@ namespace DevExpress.XtraGrid.Views.Grid
         public GridOptionsDetail()
         {
             AllowZoomDetail = true;
-            AutoZoomDetail = false;
-            EnableDetailToolTip = false;
             EnableMasterViewMode = true;
             ShowDetailTabs = true;
         }
