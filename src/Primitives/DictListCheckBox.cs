@@ -79,12 +79,6 @@ namespace QuadeRia.Controls.Primitives
             RefreshOwner();
         }
 
-        protected override void OnIndeterminate(RoutedEventArgs e)
-        {
-            base.OnIndeterminate(e);
-            RefreshOwner();
-        }
-
         private void RefreshOwner()
         {
             if (_owner != null && !_isLoading)
