@@ -94,6 +94,7 @@ namespace QuadeRia.Controls
             args.Bounds = bounds;
             args.DisplayText = "汇总";
             viewInfo.Painter.ElementsPainter.FooterCell.DrawObject(args);
+            args.Appearance.Font.Dispose();
             e.Handled = true;
         }
 
@@ -213,7 +214,7 @@ namespace QuadeRia.Controls
                     }
                     else if (format == ".xlsx")
                     {
-                        this.ExportToXls(myfile);
+                        this.ExportToXlsx(myfile);
                     }
                 }
             }

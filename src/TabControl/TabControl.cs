@@ -59,7 +59,7 @@ namespace QuadeRia.Controls.TabControl
                 index1 = FindIndex(draggedTabPage);
                 index2 = FindIndex(targetTabPage);
 
-                if (index1 != index2)
+                if (index1 != -1 && index1 != index2)
                 {
                     tempTabPage = TabPages[index1];
                     sourceTabPage = TabPages[index2];

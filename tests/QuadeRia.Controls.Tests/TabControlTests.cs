@@ -82,6 +82,19 @@ namespace QuadeRia.Controls.Tests
             Assert.Equal("ABC", Order());
             Assert.Same(c, tabs.SelectedTabPage);
         }
+
+        [Fact]
+        public void DropOfPageFromAnotherTabControlChangesNothing()
+        {
+            var other = new TestTabControl();
+            var foreign = new XtraTabPage { Text = "D" };
+            other.TabPages.Add(foreign);
+
+            tabs.Drop(foreign, TabOf(b));
+
+            Assert.Equal("ABC", Order());
+            Assert.Contains(foreign, other.TabPages);
+        }
     }
 
     public class TabContentTests

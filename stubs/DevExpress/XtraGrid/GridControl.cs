@@ -109,6 +109,16 @@ namespace DevExpress.XtraGrid
             File.WriteAllText(filePath, text.ToString(), Encoding.UTF8);
         }
 
+        /// <summary>Writes the visible columns' captions and every row's values as an xlsx workbook.</summary>
+        public void ExportToXlsx(string filePath)
+        {
+            var view = (ColumnView)mainView;
+            var columns = view.VisibleColumns.ToList();
+            var rows = Enumerable.Range(0, view.DataRowCount)
+                .Select(row => columns.ToDictionary(c => c.Caption, c => (object)view.GetRowCellDisplayText(row, c)));
+            MiniExcelLibs.MiniExcel.SaveAs(filePath, rows, overwriteFile: true);
+        }
+
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
