@@ -247,7 +247,7 @@ namespace QuadeRia.Controls.Charting
 
             var formattedPosition = axis.Orientation == AxisOrientation.X ? position.X : position.Y;
 
-            if (formattedPosition > TotalLength || formattedPosition < 0)
+            if (formattedPosition > axis.TotalLength || formattedPosition < 0)
             {
                 SlidingLabel.Visibility = Visibility.Hidden;
                 return;
@@ -286,7 +286,7 @@ namespace QuadeRia.Controls.Charting
                 else
                 {
 
-                    var leftMargin = formattedPosition - _slidingLabelWidth / 2;
+                    var leftMargin = position.X - _slidingLabelWidth / 2;
 
 
                     if (leftMargin < 0)

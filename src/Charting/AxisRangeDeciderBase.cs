@@ -38,6 +38,10 @@ namespace QuadeRia.Controls.Charting
             {
                 _referenceChart = axis.HostingChart;
             }
+            else
+            {
+                _referenceChart = null;
+            }
 
             if (_referenceChart != null)
                 attatchEvents(_referenceChart);

@@ -32,22 +32,22 @@ namespace QuadeRia.Controls.Charting
             = DependencyProperty.Register("LineColor",
                                          typeof (Brush),
                                          typeof (ColumnSeries),
-                                         new UIPropertyMetadata());
+                                         new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender));
         public static readonly DependencyProperty LineThicknessProperty
                     = DependencyProperty.Register("LineThickness",
                                  typeof(double),
                                  typeof(ColumnSeries),
-                                 new UIPropertyMetadata(1.0));
+                                 new FrameworkPropertyMetadata(1.0, FrameworkPropertyMetadataOptions.AffectsRender));
         public static readonly DependencyProperty DependentAxisProperty
             = DependencyProperty.Register("DependentAxis",
                                           typeof (AxisBase),
                                           typeof (ColumnSeries),
-                                          new UIPropertyMetadata(null));
+                                          new UIPropertyMetadata(null, OnAxisChanged));
         public static readonly DependencyProperty IndependentAxisProperty
             = DependencyProperty.Register("IndependentAxis",
                                           typeof(AxisBase),
                                           typeof(ColumnSeries),
-                                          new UIPropertyMetadata(null));
+                                          new UIPropertyMetadata(null, OnAxisChanged));
         public static readonly DependencyProperty CurrentDataProperty
                     = DependencyProperty.Register("CurrentData",
                                  typeof(object),
@@ -215,7 +215,7 @@ namespace QuadeRia.Controls.Charting
 
             IComparable min = (from p in _dataPoints select p.DependentValue).Min();
             IComparable max = (from p in _dataPoints select p.DependentValue).Max();
-            ItemsSourceDependentValueRange = new Common.Range<IComparable>((double)min, (double)max);
+            ItemsSourceDependentValueRange = new Common.Range<IComparable>(Convert.ToDouble(min), Convert.ToDouble(max));
         }
         
 
@@ -270,6 +270,7 @@ namespace QuadeRia.Controls.Charting
         {
             _typeMembersCache.Clear();
             getDataPoints();
+            InvalidateVisual();
         }
         public string IndependentValuePath
         {
@@ -285,6 +286,7 @@ namespace QuadeRia.Controls.Charting
         {
             _typeMembersCache.Clear();
             getDataPoints();
+            InvalidateVisual();
         }
 
         public Brush LineColor
@@ -296,6 +298,11 @@ namespace QuadeRia.Controls.Charting
         {
             get { return (double)GetValue(LineThicknessProperty); }
             set { SetValue(LineThicknessProperty, value); }
+        }
+        private static void OnAxisChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
+        {
+            ((ColumnSeries)o).getDataPoints();
+            ((ColumnSeries)o).InvalidateVisual();
         }
         public AxisBase DependentAxis
         {

@@ -14,7 +14,7 @@ namespace QuadeRia.Controls.Charting
                 new UIPropertyMetadata(new SolidColorBrush(Colors.White), new PropertyChangedCallback(onLineColorPropertyChanged)));
             CrossPointProperty = DependencyProperty.Register("CrossPoint", typeof(Point), typeof(Cross),
                 new UIPropertyMetadata(new Point(0, 0),new PropertyChangedCallback(onCrossPointPropertyChanged)));
-            MarginForAxisProperty = DependencyProperty.Register("MarginForAxis", typeof(Thickness), typeof(Cross), new UIPropertyMetadata(new Thickness(0)));
+            MarginForAxisProperty = DependencyProperty.Register("MarginForAxis", typeof(Thickness), typeof(Cross), new FrameworkPropertyMetadata(new Thickness(0), FrameworkPropertyMetadataOptions.AffectsRender));
             VisibleProperty = DependencyProperty.Register("Visible", typeof(bool), typeof(Cross),
                 new UIPropertyMetadata(false, new PropertyChangedCallback(onVisiblePropertyChanged)));
 

@@ -290,13 +290,14 @@ namespace QuadeRia.Controls.Charting
             if (value is DateTime)
             {
                 var dt = (DateTime) value;
-                if (_minutes.Contains(dt.TimeOfDay))
+                var time = new TimeSpan(dt.Hour, dt.Minute, 0);
+                if (_minutes.Contains(time) || time == _closeTime1 || time == _closeTime2)
                 {
                     var unitLength = TotalLength/240;
 
                     if (unitLength > 0)
                     {
-                        var index = _minutes.IndexOf(dt.TimeOfDay);
+                        var index = _minutes.Count(m => m < time);
                         return unitLength*index;
                     }
                     return 0;

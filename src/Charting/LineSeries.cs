@@ -65,10 +65,10 @@ namespace QuadeRia.Controls.Charting
             DependencyProperty.Register("IndependentValuePath", typeof(String), typeof(LineSeries), new UIPropertyMetadata(null, OnIndependentValuePathChanged));
 
         public static readonly DependencyProperty LineColorProperty =
-            DependencyProperty.Register("LineColor", typeof(Brush), typeof(LineSeries), new UIPropertyMetadata());
+            DependencyProperty.Register("LineColor", typeof(Brush), typeof(LineSeries), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender));
 
         public static readonly DependencyProperty LineThicknessProperty =
-            DependencyProperty.Register("LineThickness", typeof(Double), typeof(LineSeries), new UIPropertyMetadata(1d));
+            DependencyProperty.Register("LineThickness", typeof(Double), typeof(LineSeries), new FrameworkPropertyMetadata(1d, FrameworkPropertyMetadataOptions.AffectsRender));
 
         public static readonly DependencyProperty DependentAxisProperty =
             DependencyProperty.Register("DependentAxis", typeof(AxisBase), typeof(LineSeries),
@@ -252,7 +252,7 @@ namespace QuadeRia.Controls.Charting
             IComparable minDependentValue = _dataPoints.Min(p=>p.DependentValue);
             IComparable maxDependentValue = _dataPoints.Max(p => p.DependentValue);
 
-            ItemsSourceDependentValueRange = new Common.Range<IComparable>((double)minDependentValue,(double)maxDependentValue);
+            ItemsSourceDependentValueRange = new Common.Range<IComparable>(Convert.ToDouble(minDependentValue),Convert.ToDouble(maxDependentValue));
         }
         /// <summary>
         /// Uses the coordinates from the last render, so the result reflects the plot only after
@@ -353,7 +353,7 @@ namespace QuadeRia.Controls.Charting
             // properties found for the old path.
             _typeMembersCache.Clear();
             generateDataPoints();
-
+            InvalidateVisual();
         }
         #endregion
 
@@ -373,6 +373,7 @@ namespace QuadeRia.Controls.Charting
         {
             _typeMembersCache.Clear();
             generateDataPoints();
+            InvalidateVisual();
         }
         #endregion
 

@@ -60,7 +60,7 @@ namespace QuadeRia.Controls.Charting
             List<TickMark> tickMarks = new List<TickMark>();
             _minorTickMarks = new List<TickMark>();
 
-            double intervalLen = TotalLength / TotalDaysCount;
+            double intervalLen = TotalLength / (TotalDaysCount - 1);
 
             DateTime t = Days[0];
             int currentMonth = t.Month;
@@ -324,7 +324,7 @@ namespace QuadeRia.Controls.Charting
                 position2 = position.Y;
             }
 
-            if (position2 > TotalLength || position2 < 0)
+            if (position2 > realAxis.TotalLength || position2 < 0)
             {
                 SlidingLabel.Visibility = Visibility.Collapsed;
                 return;

@@ -169,10 +169,10 @@ namespace QuadeRia.Controls.Charting
             IEnumerable<TickMark> tms = MajorTickMarks.OrderBy(tickmark => tickmark.Position);
 
             //控制坐标轴头尾两个刻度线是否绘制
-            if (!DrawMinValuesTickMark)
+            if (!DrawMaxValuesTickMark)
                 tms = tms.Skip(1);
 
-            if (!DrawMaxValuesTickMark && MajorTickMarks.Count > 1)
+            if (!DrawMinValuesTickMark && MajorTickMarks.Count > 1)
                 tms = tms.Take(tms.Count() - 1);
 
             foreach (var tickmark in tms)

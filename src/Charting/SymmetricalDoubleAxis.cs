@@ -47,7 +47,7 @@ namespace QuadeRia.Controls.Charting
 
         private void addBottomHalfTickMarks(double interval, List<TickMark> tickMarks, double positionForMedium)
         {
-            if (interval <= 0 || positionForMedium <= 0)
+            if (interval <= 0 || positionForMedium >= TotalLength)
             {
                 return;
             }
