@@ -1,8 +1,8 @@
 /*
  * Wraps a WPF ComboBox whose items each hold a DictComboboxCheckBox, and keeps the checked keys as
  * one caret-separated string in SelectedValue: keys A and C checked give "A^C". The inner
- * ComboBox's Text is bound one way to SelectedValue and is forced back to it whenever it drifts,
- * so typing never changes the value. RefreshSelectedValue rebuilds the string from the check
+ * ComboBox's Text is bound one way to SelectedValue and is forced back to it whenever it drifts
+ * while loaded, so typing never changes the value. RefreshSelectedValue rebuilds the string from the check
  * boxes. F2, F3 and F4 invert, check or clear every box with refreshing suspended, then rebuild
  * the string once. When ItemsSource changes, keys missing from the new items are dropped from
  * SelectedValue.
@@ -65,16 +65,20 @@ namespace QuadeRia.Controls
             // One-way: the box shows SelectedValue but never writes into it.
             ComboBox.SetBinding(System.Windows.Controls.ComboBox.TextProperty, bcb);
             // Typing or picking an item sets Text locally, which removes the one-way binding; this
-            // listener puts SelectedValue back as the text and binds again.
-            System.ComponentModel.TypeDescriptor.GetProperties(
-                typeof (System.Windows.Controls.ComboBox))["Text"].AddValueChanged(ComboBox, (sender, e) =>
+            // listener puts SelectedValue back as the text and binds again. The descriptor holds its
+            // listeners strongly, so the listener is attached only while the control is loaded.
+            var textDescriptor = System.ComponentModel.TypeDescriptor.GetProperties(
+                typeof (System.Windows.Controls.ComboBox))["Text"];
+            EventHandler textChanged = (sender, e) =>
                 {
                     if (ComboBox.Text != SelectedValue)
                     {
                         ComboBox.Text = SelectedValue;
                         ComboBox.SetBinding(System.Windows.Controls.ComboBox.TextProperty, bcb);
                     }
-                });
+                };
+            Loaded += (sender, e) => textDescriptor.AddValueChanged(ComboBox, textChanged);
+            Unloaded += (sender, e) => textDescriptor.RemoveValueChanged(ComboBox, textChanged);
         }
 
         /// <summary>

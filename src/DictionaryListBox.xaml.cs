@@ -127,7 +127,7 @@ namespace QuadeRia.Controls
                 if (checkBox.IsChecked == true)
                 {
                     val += "^" + checkBox.BindKey;
-                    valWithoutLocked += "^" + checkBox.BindKey;
+                    if (!checkBox.IsLocked) valWithoutLocked += "^" + checkBox.BindKey;
                 }
             }
             if (!string.IsNullOrEmpty(val)) val = val.Substring(1);
@@ -177,6 +177,9 @@ namespace QuadeRia.Controls
 
                 foreach (DictListCheckBox checkBox in owner.ListBox.ItemContainerGenerator.ContainerFromItem(owner.ListBox.SelectedItem).EnumWPFChildObject<DictListCheckBox>(false, true))
                 {
+                    // Do Nothing When Item Locked
+                    if (checkBox.IsLocked) continue;
+
                     checkBox.IsChecked = checkBox.IsChecked == null ? null : !checkBox.IsChecked;
                 }
             }
@@ -286,8 +289,10 @@ namespace QuadeRia.Controls
             if (string.IsNullOrEmpty(vals)) vals = "";
             var arrVal = vals.Split('^');
             owner.IsAllowRefreshValue = false;
+            // The value without locked items leaves the locked boxes as they are.
             foreach (DictListCheckBox checkBox in owner.ListBox.EnumWPFChildObject<DictListCheckBox>(false, true))
-                checkBox.IsChecked = arrVal.Contains(checkBox.BindKey);
+                if (e.Property == SelectedValueProperty || !checkBox.IsLocked)
+                    checkBox.IsChecked = arrVal.Contains(checkBox.BindKey);
             owner.IsAllowRefreshValue = true;
         }
         

@@ -508,7 +508,8 @@ namespace QuadeRia.Controls
             if (
                 !(this.IsKeyboardFocused)
                 && this.window != null
-                && !window.IsOpen
+                && window.IsOpen
+                && !window.IsKeyboardFocusWithin
                 )
             {
                 window.IsOpen = false;
@@ -605,7 +606,8 @@ namespace QuadeRia.Controls
 
         private void OnTextChanged(OperationType ot)
         {
-            if (ViewHelper.IsInDesignMode)
+            // 不在窗体中(未加载或已卸载)时没有可弹出的列表
+            if (ViewHelper.IsInDesignMode || Window.GetWindow(this) == null)
             {
                 return;
             }

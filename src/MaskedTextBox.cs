@@ -132,9 +132,9 @@ namespace QuadeRia.Controls
 
         private static void OnMaskTypeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (e.OldValue is TextBox)
+            if (d is MaskedTextBox)
             {
-                DataObject.RemovePastingHandler(e.OldValue as MaskedTextBox,
+                DataObject.RemovePastingHandler(d as MaskedTextBox,
                                                 new DataObjectPastingEventHandler(TextBoxPastingEventHandler));
             }
 
@@ -155,6 +155,10 @@ namespace QuadeRia.Controls
 
                 DataObject.AddPastingHandler(mtb, new DataObjectPastingEventHandler(TextBoxPastingEventHandler));
                 mtb.OnTextChanged(new TextChangedEventArgs(TextBoxBase.TextChangedEvent, UndoAction.None));
+            }
+            else
+            {
+                InputMethod.SetIsInputMethodEnabled(mtb, mtb.ImeOn);
             }
         }
 
@@ -519,7 +523,7 @@ namespace QuadeRia.Controls
                     double decVal = 0;
                     if (IsFixPoint && !string.IsNullOrEmpty(NumberFormat) && Double.TryParse(Text, out decVal))
                     {
-                        Text = decVal.ToString("F" + NumberFormat.Substring(NumberFormat.Length - 1));
+                        Text = decVal.ToString("F" + NumberFormat.Substring(NumberFormat.IndexOf('.') + 1));
                     }
                 }
             }
@@ -769,7 +773,9 @@ namespace QuadeRia.Controls
                 return bRslt;
 
             double decVal = 0;
-            if (Double.TryParse(text, out decVal) && !ValidateLimits(textBox.MinValue, textBox.MaxValue, decVal))
+            // text may still be being typed, and more digits can raise it to a MinValue above 0,
+            // so such a MinValue only keeps out values below 0 here.
+            if (Double.TryParse(text, out decVal) && !ValidateLimits(Math.Min(textBox.MinValue, 0), textBox.MaxValue, decVal))
             {
                 bRslt = false;
                 return bRslt;

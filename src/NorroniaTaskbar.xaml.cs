@@ -71,7 +71,7 @@ namespace QuadeRia.Controls
                 {
                     if (TaskbarItems.Count == 0 || AllWindowList.Count == 0)
                     {
-                        return;
+                        break;
                     }
                     if (TaskbarItems[TaskbarItems.Count - 1] != AllWindowList[AllWindowList.Count - 1])
                     {
@@ -100,7 +100,7 @@ namespace QuadeRia.Controls
                 {
                     if (TaskbarItems.Count == 0 || AllWindowList.Count == 0)
                     {
-                        return;
+                        break;
                     }
                     if (TaskbarItems[0] != AllWindowList[0])
                     {
@@ -303,8 +303,12 @@ namespace QuadeRia.Controls
 
         private void AddToTaskbar(ChildWindowInfo wi, bool isactive)
         {
-            TaskbarItems.Add(wi);
-            TaskbarWinDic.Add(wi.Window, wi);
+            // 任务条已显示到最后一个窗体时才直接加入,否则新窗体留在右侧待滚动显示
+            if (TaskbarItems.LastOrDefault() == AllWindowList.LastOrDefault())
+            {
+                TaskbarItems.Add(wi);
+                TaskbarWinDic.Add(wi.Window, wi);
+            }
             AllWindowList.Add(wi);
             AllWindowDic.Add(wi.Window, wi);
             if (isactive)
@@ -417,15 +421,16 @@ namespace QuadeRia.Controls
         /// </summary>
         private void ScrollRightOneWindow()
         {
-            if (TaskbarItems.Count == 0 || AllWindowList.Count == 0)
+            if (AllWindowList.Count == 0)
             {
                 return;
             }
 
-            if (TaskbarItems[TaskbarItems.Count - 1] != AllWindowList[AllWindowList.Count - 1])
+            // 任务条为空时 index 为 -1,从第一个窗体开始显示
+            if (TaskbarItems.LastOrDefault() != AllWindowList[AllWindowList.Count - 1])
             {
-                int index = AllWindowList.IndexOf(TaskbarItems[TaskbarItems.Count - 1]);
-                if (index >= 0 && index < AllWindowList.Count - 1)
+                int index = AllWindowList.IndexOf(TaskbarItems.LastOrDefault());
+                if (index >= -1 && index < AllWindowList.Count - 1)
                 {
                     IsSelfChangedSize = true;
                     TaskbarItems.Add(AllWindowList[index + 1]);

@@ -103,12 +103,10 @@ namespace QuadeRia.Controls
             cc.Add(null);
 
             IEnumerable ie = e.NewValue as IEnumerable;
-            if (ie == null)
-                return;
-
             // CollectionContainer lets the composite collection show Source's items after the null
-            // entry without copying them.
-            cc.Add(new CollectionContainer { Collection = ie });
+            // entry without copying them; a null Source leaves only the null entry.
+            if (ie != null)
+                cc.Add(new CollectionContainer { Collection = ie });
             ncb.ItemsSource = cc;
         }
 

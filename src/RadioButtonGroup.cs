@@ -31,7 +31,7 @@ namespace QuadeRia.Controls
              new FrameworkPropertyMetadata(int.MinValue, OnIndexPropertyChanged));
 
         /// <summary>
-        /// Remembers which group a button was added to on Loaded, so the Unloaded handler can
+        /// Remembers which group a button was added to, so the Unloaded handler can
         /// remove it from that same group.
         /// </summary>
         public static readonly DependencyProperty ParentRadioButtonGroupProperty =
@@ -58,11 +58,19 @@ namespace QuadeRia.Controls
             {
                 // If TryFindParentWPF already finds a group, the button is added now; otherwise
                 // registration waits for the button's Loaded event.
+                // Each handler is removed before it is added, so setting Index again adds none twice.
                 RadioButtonGroup rbg = depObj.TryFindParentWPF<RadioButtonGroup>();
                 if (rbg != null)
+                {
                     rbg.NavigationControlListAdd(depObj as ToggleButton, (int)e.NewValue);
+                    depObj.SetValue(ParentRadioButtonGroupProperty, rbg);
+                }
                 else
+                {
+                    (depObj as ToggleButton).Loaded -= new RoutedEventHandler(ControlNavigationBehaviour_Loaded);
                     (depObj as ToggleButton).Loaded += new RoutedEventHandler(ControlNavigationBehaviour_Loaded);
+                }
+                (depObj as ToggleButton).Unloaded -= new RoutedEventHandler(ControlNavigationBehaviour_Unloaded);
                 (depObj as ToggleButton).Unloaded += new RoutedEventHandler(ControlNavigationBehaviour_Unloaded);
             }
         }
@@ -82,7 +90,7 @@ namespace QuadeRia.Controls
 
         /// <summary>
         /// Runs once per load because it unsubscribes itself; the Unloaded handler subscribes it
-        /// again.
+        /// again, and it subscribes the Unloaded handler again in turn.
         /// </summary>
         private static void ControlNavigationBehaviour_Loaded(object sender, RoutedEventArgs e)
         {
@@ -94,6 +102,8 @@ namespace QuadeRia.Controls
             }
 
             (sender as ToggleButton).Loaded -= ControlNavigationBehaviour_Loaded;
+            (sender as ToggleButton).Unloaded -= ControlNavigationBehaviour_Unloaded;
+            (sender as ToggleButton).Unloaded += ControlNavigationBehaviour_Unloaded;
         }
 
         public System.Windows.Controls.Orientation Orientation { get; set; }

@@ -81,6 +81,9 @@ namespace QuadeRia.Controls
             timer.Elapsed += new ElapsedEventHandler(timer_Elapsed);
             timer.Interval = 30*1000;
             timer.Start();
+            // 卸载时停止计时器(否则计时器一直运行并持有本控件),再次加载时重新启动
+            Loaded += (sender, e) => timer.Start();
+            Unloaded += (sender, e) => timer.Stop();
             SelectionStart = 1;
         }
 
@@ -201,6 +204,10 @@ namespace QuadeRia.Controls
             }
             else
             {
+                Rt6.Visibility = Visibility.Collapsed;
+                Rt7.Visibility = Visibility.Collapsed;
+                LbTime6.Visibility = Visibility.Collapsed;
+                LbTime7.Visibility = Visibility.Collapsed;
                 Rt2.Margin = new Thickness(sizeInfo.NewSize.Width / 4, 0, 0, 0);
                 Rt4.Margin = new Thickness(sizeInfo.NewSize.Width / 4*3, 0, 0, 0);
                 LbTime2.Measure(new Size(Double.PositiveInfinity, Double.PositiveInfinity));
