@@ -20,6 +20,21 @@ namespace QuadeRia.Controls
 
         protected override Size MeasureOverride(Size availableSize)
         {
+            raiseViewportSize();
+            return base.MeasureOverride(availableSize);
+        }
+
+        /// <summary>
+        /// Repeats the adjustment here because an arrange pass can run without a new measure pass.
+        /// </summary>
+        protected override Size ArrangeOverride(Size arrangeSize)
+        {
+            raiseViewportSize();
+            return base.ArrangeOverride(arrangeSize);
+        }
+
+        private void raiseViewportSize()
+        {
             if (!ViewportSize.Equals(_raisedViewportSize))
                 _givenViewportSize = ViewportSize;
             double viewportSize = (_givenViewportSize + Maximum) * 0.2;
@@ -29,22 +44,6 @@ namespace QuadeRia.Controls
             // SetCurrentValue changes the effective value without replacing a binding or template
             // value on ViewportSize.
             SetCurrentValue(Track.ViewportSizeProperty, viewportSize);
-            return base.MeasureOverride(availableSize);
-        }
-
-        /// <summary>
-        /// Repeats the adjustment here because an arrange pass can run without a new measure pass.
-        /// </summary>
-        protected override Size ArrangeOverride(Size arrangeSize)
-        {
-            if (!ViewportSize.Equals(_raisedViewportSize))
-                _givenViewportSize = ViewportSize;
-            double viewportSize = (_givenViewportSize + Maximum) * 0.2;
-            if (!Double.IsNaN(_givenViewportSize))
-                viewportSize = Math.Max(_givenViewportSize, (_givenViewportSize + Maximum) * 0.2);
-            _raisedViewportSize = viewportSize;
-            SetCurrentValue(Track.ViewportSizeProperty, viewportSize);
-            return base.ArrangeOverride(arrangeSize);
         }
     }
 }
