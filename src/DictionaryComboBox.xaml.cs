@@ -59,11 +59,11 @@ namespace QuadeRia.Controls
             // RefreshSelectedValue call made while they change many boxes returns at once.
             IsAllowRefreshValue = true;
             IsRefreshingValue = false;
-            var bcb = new System.Windows.Data.Binding { Path = new System.Windows.PropertyPath("SelectedValue") };
-            bcb.Source = this;
-            bcb.Mode = System.Windows.Data.BindingMode.OneWay;
+            var textBinding = new System.Windows.Data.Binding { Path = new System.Windows.PropertyPath("SelectedValue") };
+            textBinding.Source = this;
+            textBinding.Mode = System.Windows.Data.BindingMode.OneWay;
             // One-way: the box shows SelectedValue but never writes into it.
-            ComboBox.SetBinding(System.Windows.Controls.ComboBox.TextProperty, bcb);
+            ComboBox.SetBinding(System.Windows.Controls.ComboBox.TextProperty, textBinding);
             // Typing or picking an item sets Text locally, which removes the one-way binding; this
             // listener puts SelectedValue back as the text and binds again. The descriptor holds its
             // listeners strongly, so the listener is attached only while the control is loaded.
@@ -74,7 +74,7 @@ namespace QuadeRia.Controls
                     if (ComboBox.Text != SelectedValue)
                     {
                         ComboBox.Text = SelectedValue;
-                        ComboBox.SetBinding(System.Windows.Controls.ComboBox.TextProperty, bcb);
+                        ComboBox.SetBinding(System.Windows.Controls.ComboBox.TextProperty, textBinding);
                     }
                 };
             Loaded += (sender, e) => textDescriptor.AddValueChanged(ComboBox, textChanged);
@@ -175,7 +175,7 @@ namespace QuadeRia.Controls
                     var item = ComboBox.ItemContainerGenerator.ContainerFromIndex(i) as System.Windows.Controls.ComboBoxItem;
                     foreach (var dcb in ViewHelper.EnumWPFChildObject<DictComboboxCheckBox>(item, false, true))
                     {
-                        dcb.IsChecked = dcb.IsChecked.HasValue ? (bool?) !dcb.IsChecked : null;
+                        dcb.IsChecked = dcb.IsChecked.HasValue ? !dcb.IsChecked : null;
                     }
                 }
                 IsAllowRefreshValue = true;

@@ -44,7 +44,7 @@ namespace QuadeRia.Controls
 
         public object ItemsSource
         {
-            get { return (object)GetValue(ItemsSourceProperty); }
+            get { return GetValue(ItemsSourceProperty); }
             set { SetValue(ItemsSourceProperty, value); }
         }
         
@@ -60,7 +60,7 @@ namespace QuadeRia.Controls
             set { SetValue(DisplayMemberPathProperty, value); }
         }
 
-        public static readonly DependencyProperty DisplayMemberPathProperty = DependencyProperty.RegisterAttached("DisplayMemberPath", typeof(string), typeof(DictionaryListBox), new PropertyMetadata(null, OnDisplayNamePathChanged));
+        public static readonly DependencyProperty DisplayMemberPathProperty = DependencyProperty.RegisterAttached("DisplayMemberPath", typeof(string), typeof(DictionaryListBox), new PropertyMetadata(null, OnDisplayMemberPathChanged));
         
         #endregion
 
@@ -253,19 +253,16 @@ namespace QuadeRia.Controls
             owner.ListBox.ItemsSource = e.NewValue as IEnumerable;
         }
         
-        private static void OnDisplayNamePathChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void OnDisplayMemberPathChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var lb = d as DictionaryListBox;
         }
         
         private static void OnSelectedValuePathChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var lb = d as DictionaryListBox;
         }
         
         private static void OnIsItemLockedPathChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var lb = d as DictionaryListBox;
         }
 
         private static void OnIsLockedChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -32,9 +32,9 @@ namespace QuadeRia.Controls
         protected static PropertyChangedCallback DefaultIsReadOnlyChangedCallback =
             (d, e) =>
             {
-                var arg = d as EditorTextBlock;
-                if (arg != null && arg.IsReadOnlyChanged != null)
-                    arg.IsReadOnlyChanged(d, e);
+                var editor = d as EditorTextBlock;
+                if (editor != null && editor.IsReadOnlyChanged != null)
+                    editor.IsReadOnlyChanged(d, e);
             };
 
         public bool IsReadOnly
@@ -61,9 +61,9 @@ namespace QuadeRia.Controls
         protected static PropertyChangedCallback DefaultTextChangedCallback =
             (d, e) =>
             {
-                var arg = d as EditorTextBlock;
-                if (arg != null && arg.TextChanged != null)
-                    arg.TextChanged(d, e);
+                var editor = d as EditorTextBlock;
+                if (editor != null && editor.TextChanged != null)
+                    editor.TextChanged(d, e);
             };
 
         public string Text
@@ -100,11 +100,11 @@ namespace QuadeRia.Controls
         /// Starts IsTrue at isTrue and lets handlers clear it; the result is the IsTrue value left
         /// after all handlers ran.
         /// </summary>
-        private bool RaiseOnTextModifyCompleteEvent(object o, bool isTrue)
+        private bool RaiseOnTextModifyCompleteEvent(object newValue, bool isTrue)
         {
             var arg = new LostFocusEventArgs(OnTextModifyCompleteEvent, this);
             arg.IsTrue = isTrue;
-            arg.NewValue = o;
+            arg.NewValue = newValue;
             RaiseEvent(arg);
             return arg == null || arg.IsTrue;
         }
@@ -221,8 +221,7 @@ public static readonly DependencyProperty TextBlockHorizontalAlignmentProperty =
             {
                 // LoadContent builds a new element tree each time, so every mode switch replaces
                 // the content with fresh controls.
-                var ctrl = tp.LoadContent();
-                this.Content = ctrl;
+                this.Content = tp.LoadContent();
             }
         }
 
@@ -236,8 +235,7 @@ public static readonly DependencyProperty TextBlockHorizontalAlignmentProperty =
                 var tp = TryFindResource("TextBoxTemplate") as ControlTemplate;
                 if (tp != null)
                 {
-                    var ctrl = tp.LoadContent();
-                    this.Content = ctrl;
+                    this.Content = tp.LoadContent();
                     OldText = Text;
                 }
             }
@@ -246,8 +244,7 @@ public static readonly DependencyProperty TextBlockHorizontalAlignmentProperty =
                 var tp = TryFindResource("TextBlockTemplate") as ControlTemplate;
                 if (tp != null)
                 {
-                    var ctrl = tp.LoadContent();
-                    this.Content = ctrl;
+                    this.Content = tp.LoadContent();
                 }
             }
         }
@@ -352,15 +349,15 @@ public static readonly DependencyProperty TextBlockHorizontalAlignmentProperty =
         public LostFocusEventArgs()
         {
         }
-        public LostFocusEventArgs(RoutedEvent e)
-            : base(e)
+        public LostFocusEventArgs(RoutedEvent routedEvent)
+            : base(routedEvent)
         {
         }
         /// <summary>
         /// The second argument becomes the event source.
         /// </summary>
-        public LostFocusEventArgs(RoutedEvent e, object o)
-            : base(e, o)
+        public LostFocusEventArgs(RoutedEvent routedEvent, object source)
+            : base(routedEvent, source)
         {
         }
     }

@@ -150,7 +150,7 @@ namespace QuadeRia.Controls
 
         internal object SelectedItem
         {
-            get { return (object)GetValue(SelectedItemProperty); }
+            get { return GetValue(SelectedItemProperty); }
             set { SetValue(SelectedItemProperty, value); }
         }
 
@@ -253,7 +253,7 @@ namespace QuadeRia.Controls
         {
             get
             {
-                return (object)GetValue(ResultItemProperty);
+                return GetValue(ResultItemProperty);
             }
             set
             {
@@ -272,11 +272,11 @@ namespace QuadeRia.Controls
             if (ResultItem != null
                 || IsSelfResultItemChanged)//如果是自己修改ResultItem时就更新text
             {
-                object id = GetViewValue(ResultItem, this.ViewPath);
-                if (id != null)
+                object viewValue = GetViewValue(ResultItem, this.ViewPath);
+                if (viewValue != null)
                 {
                     IsSelfInputTextChanged = true;
-                    this.Text = id.ToString();
+                    this.Text = viewValue.ToString();
                     IsSelfInputTextChanged = false;
                 }
                 needclose = false;
@@ -538,12 +538,12 @@ namespace QuadeRia.Controls
                 window.IsOpen = false;
                 if (LostFocusCommand != null)
                 {
-                    var re = LostFocusCommand(this.Text);
-                    if (re != null)
+                    var result = LostFocusCommand(this.Text);
+                    if (result != null)
                     {
-                        if (re.Item1)
+                        if (result.Item1)
                         {
-                            this.ResultItem = re.Item2;
+                            this.ResultItem = result.Item2;
                         }
                     }
                 }
@@ -631,12 +631,12 @@ namespace QuadeRia.Controls
                             }
                             else
                             {
-                                z<long, object> temp = new z<long, object>(time, o);
+                                TimedObject<long, object> pendingItem = new TimedObject<long, object>(time, o);
                                 this.Dispatcher.BeginInvoke(new Action(() =>
                                 {
-                                    if (this.changedtime == temp.Time && window != null && window.IsOpen)
+                                    if (this.changedtime == pendingItem.Time && window != null && window.IsOpen)
                                     {
-                                        this.SelfDataSource.Add(temp.Obj);
+                                        this.SelfDataSource.Add(pendingItem.Obj);
                                     }
                                 }), DispatcherPriority.Background);
                             }

@@ -167,10 +167,10 @@ namespace QuadeRia.Controls
         /// </summary>
         protected void UpdateParentText()
         {
-            var pare = ViewHelper.TryFindParentWPF<GroupTextBox>(this);
-            if (pare != null)
+            var parent = ViewHelper.TryFindParentWPF<GroupTextBox>(this);
+            if (parent != null)
             {
-                pare.Text = this.Text;
+                parent.Text = this.Text;
             }
         }
         /// <summary>
@@ -219,15 +219,14 @@ namespace QuadeRia.Controls
                         Double.TryParse(Text, out decVal)
                         )
                     {
-                        int tempVal = int.Parse(match.Groups[2].Value);
-                        string dt = double.Parse(Text).ToString("F" + tempVal.ToString());
+                        int decimalPlaces = int.Parse(match.Groups[2].Value);
+                        string dt = double.Parse(Text).ToString("F" + decimalPlaces.ToString());
 
                         if (dt.IndexOf('.') > 0 && Keyboard.FocusedElement != this
                             && !IsFixPoint
                             )
                         {
-                            var t = dt.TrimEnd('0');
-                            dt = t.TrimEnd('.');
+                            dt = dt.TrimEnd('0').TrimEnd('.');
                             if (string.IsNullOrEmpty(dt))
                             {
                                 dt = "0";

@@ -3,9 +3,9 @@ namespace QuadeRia.Common
     /// <summary>
     /// 时间与对象的配对，例如分批加载时记下加载开始的时间和要加载的对象
     /// </summary>
-    public class z<T1, T2>
+    public class TimedObject<T1, T2>
     {
-        public z(T1 time, T2 obj)
+        public TimedObject(T1 time, T2 obj)
         {
             Time = time;
             Obj = obj;
