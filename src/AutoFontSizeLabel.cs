@@ -54,9 +54,7 @@ namespace QuadeRia.Controls
                     FontSize = newFontSize;
             }
 
-            Size arr = base.ArrangeOverride(arrangeBounds);
- 
-            return arr;
+            return base.ArrangeOverride(arrangeBounds);
         }
              
 

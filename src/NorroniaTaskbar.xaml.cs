@@ -51,7 +51,7 @@ namespace QuadeRia.Controls
             }
 
 
-            if (IsTooooooooLong == true)
+            if (IsTaskbarTooLong == true)
             {
                 if (ActiveWindow != null && TaskbarWinDic.ContainsKey(ActiveWindow.Window))
                 {
@@ -66,7 +66,7 @@ namespace QuadeRia.Controls
             else
             {
                 this.Taskbar.SizeChanged -= Taskbar_SizeChanged;
-                while (IsTooooooooLong == false && TaskbarItems.Count < AllWindowList.Count
+                while (IsTaskbarTooLong == false && TaskbarItems.Count < AllWindowList.Count
                     && TaskbarItems.LastOrDefault() != AllWindowList.LastOrDefault())
                 {
                     if (TaskbarItems.Count == 0 || AllWindowList.Count == 0)
@@ -82,7 +82,7 @@ namespace QuadeRia.Controls
                             TaskbarItems.Add(AllWindowList[tindex + 1]);
                             TaskbarWinDic.Add(AllWindowList[tindex + 1].Window, AllWindowList[tindex + 1]);
                             Taskbar.UpdateLayout();
-                            if (IsTooooooooLong == true)
+                            if (IsTaskbarTooLong == true)
                             {
                                 TaskbarWinDic.Remove(TaskbarItems[TaskbarItems.Count - 1].Window);
                                 TaskbarItems.RemoveAt(TaskbarItems.Count - 1);
@@ -95,7 +95,7 @@ namespace QuadeRia.Controls
                     }
                 }
 
-                while (IsTooooooooLong == false && TaskbarItems.Count < AllWindowList.Count
+                while (IsTaskbarTooLong == false && TaskbarItems.Count < AllWindowList.Count
                     && TaskbarItems.FirstOrDefault() != AllWindowList.FirstOrDefault())
                 {
                     if (TaskbarItems.Count == 0 || AllWindowList.Count == 0)
@@ -111,7 +111,7 @@ namespace QuadeRia.Controls
                             TaskbarItems.Insert(0, AllWindowList[tindex - 1]);
                             TaskbarWinDic.Add(AllWindowList[tindex - 1].Window, AllWindowList[tindex - 1]);
                             Taskbar.UpdateLayout();
-                            if (IsTooooooooLong == true)
+                            if (IsTaskbarTooLong == true)
                             {
                                 TaskbarWinDic.Remove(TaskbarItems[0].Window);
                                 TaskbarItems.RemoveAt(0);
@@ -333,7 +333,7 @@ namespace QuadeRia.Controls
             if (TaskbarWinDic.ContainsKey(ActiveWindow.Window))
             {
                 IsSelfChangedSize = true;
-                while (IsTooooooooLong == true)
+                while (IsTaskbarTooLong == true)
                 {
                     if (TaskbarItems.LastOrDefault() != ActiveWindow)
                     {
@@ -400,7 +400,7 @@ namespace QuadeRia.Controls
                     TaskbarItems.Insert(0, AllWindowList[index - 1]);
                     TaskbarWinDic.Add(AllWindowList[index - 1].Window, AllWindowList[index - 1]);
                     Taskbar.UpdateLayout();
-                    while (IsTooooooooLong == true)
+                    while (IsTaskbarTooLong == true)
                     {
                         if (TaskbarItems.Count <= 1)
                         {
@@ -436,7 +436,7 @@ namespace QuadeRia.Controls
                     TaskbarItems.Add(AllWindowList[index + 1]);
                     TaskbarWinDic.Add(AllWindowList[index + 1].Window, AllWindowList[index + 1]);
                     Taskbar.UpdateLayout();
-                    while (IsTooooooooLong == true)
+                    while (IsTaskbarTooLong == true)
                     {
                         if (TaskbarItems.Count <= 1)
                         {
@@ -498,87 +498,31 @@ namespace QuadeRia.Controls
                 }
             }
         }
-        private System.Action<System.Windows.Window> clickWindowHandlers;
-
-        public event System.Action<System.Windows.Window> ClickWindowEvent
-        {
-            add
-            {
-                System.Action<System.Windows.Window> action = this.clickWindowHandlers;
-                System.Action<System.Windows.Window> action2;
-                do
-                {
-                    action2 = action;
-                    System.Action<System.Windows.Window> value2 = (System.Action<System.Windows.Window>)System.Delegate.Combine(action2, value);
-                    action = System.Threading.Interlocked.CompareExchange<System.Action<System.Windows.Window>>(ref this.clickWindowHandlers, value2, action2);
-                }
-                while ((object)action != action2);
-            }
-            remove
-            {
-                System.Action<System.Windows.Window> action = this.clickWindowHandlers;
-                System.Action<System.Windows.Window> action2;
-                do
-                {
-                    action2 = action;
-                    System.Action<System.Windows.Window> value2 = (System.Action<System.Windows.Window>)System.Delegate.Remove(action2, value);
-                    action = System.Threading.Interlocked.CompareExchange<System.Action<System.Windows.Window>>(ref this.clickWindowHandlers, value2, action2);
-                }
-                while ((object)action != action2);
-            }
-        }
+        public event System.Action<System.Windows.Window> ClickWindowEvent;
 
         private void OnClickWindow(Window win)
         {
-            if (this.clickWindowHandlers != null)
+            if (this.ClickWindowEvent != null)
             {
-                this.clickWindowHandlers.Invoke(win);
+                this.ClickWindowEvent.Invoke(win);
             }
         }
-        private System.Action<System.Windows.UIElement, System.Windows.Window> captionRightButtonUpHandlers;
-
-        public event System.Action<System.Windows.UIElement, System.Windows.Window> Caption_MouseRightButtonUpEvent
-        {
-            add
-            {
-                System.Action<System.Windows.UIElement, System.Windows.Window> action = this.captionRightButtonUpHandlers;
-                System.Action<System.Windows.UIElement, System.Windows.Window> action2;
-                do
-                {
-                    action2 = action;
-                    System.Action<System.Windows.UIElement, System.Windows.Window> value2 = (System.Action<System.Windows.UIElement, System.Windows.Window>)System.Delegate.Combine(action2, value);
-                    action = System.Threading.Interlocked.CompareExchange<System.Action<System.Windows.UIElement, System.Windows.Window>>(ref this.captionRightButtonUpHandlers, value2, action2);
-                }
-                while ((object)action != action2);
-            }
-            remove
-            {
-                System.Action<System.Windows.UIElement, System.Windows.Window> action = this.captionRightButtonUpHandlers;
-                System.Action<System.Windows.UIElement, System.Windows.Window> action2;
-                do
-                {
-                    action2 = action;
-                    System.Action<System.Windows.UIElement, System.Windows.Window> value2 = (System.Action<System.Windows.UIElement, System.Windows.Window>)System.Delegate.Remove(action2, value);
-                    action = System.Threading.Interlocked.CompareExchange<System.Action<System.Windows.UIElement, System.Windows.Window>>(ref this.captionRightButtonUpHandlers, value2, action2);
-                }
-                while ((object)action != action2);
-            }
-        }
+        public event System.Action<System.Windows.UIElement, System.Windows.Window> Caption_MouseRightButtonUpEvent;
 
         private void OnCaption_MouseRightButtonUp(UIElement ui, Window win)
         {
-            if (this.captionRightButtonUpHandlers != null)
+            if (this.Caption_MouseRightButtonUpEvent != null)
             {
-                this.captionRightButtonUpHandlers.Invoke(ui, win);
+                this.Caption_MouseRightButtonUpEvent.Invoke(ui, win);
             }
         }
 
         #region 按钮事件
         private void Part_Caption_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            if (count > 0)
+            if (mouseUpsToSkip > 0)
             {
-                count--;
+                mouseUpsToSkip--;
                 return;
             }
 
@@ -646,11 +590,11 @@ namespace QuadeRia.Controls
                 IsDraging = false;
                 MouseDownPoint = default(Point);
                 ClickWindowInfo = null;
-                count = 0;
+                mouseUpsToSkip = 0;
             }
             else
             {
-                count = 1;
+                mouseUpsToSkip = 1;
                 if (IsDraging == false)
                 {
                     MouseDownPoint = default(Point);
@@ -722,11 +666,11 @@ namespace QuadeRia.Controls
                     var wi2 = lb.DataContext as ChildWindowInfo;
                     if (wi2 != null && wi2 != wi && TaskbarWinDic.ContainsKey(wi.Window))
                     {
-                        var winloc = ViewHelper.GetScreenViewRect(lb);
-                        var taskbarloc = lb.TranslatePoint(new Point(0, 0), Window.GetWindow(this));
+                        var labelScreenRect = ViewHelper.GetScreenViewRect(lb);
+                        var labelInWindow = lb.TranslatePoint(new Point(0, 0), Window.GetWindow(this));
 
-                        Point pointtoltaskbar = e.GetPosition(lb);
-                        if (pointtoltaskbar.X > winloc.Left + winloc.Width / 2 - taskbarloc.X)
+                        Point pointInLabel = e.GetPosition(lb);
+                        if (pointInLabel.X > labelScreenRect.Left + labelScreenRect.Width / 2 - labelInWindow.X)
                         {
                             AllWindowList.Remove(wi);
                             int tindex = AllWindowList.IndexOf(wi2);
@@ -838,7 +782,7 @@ namespace QuadeRia.Controls
         /// *true为很长(超出父容器宽度)
         /// *false为不长(没超出父容器宽度)
         /// </summary>
-        bool IsTooooooooLong
+        bool IsTaskbarTooLong
         {
             get
             {
@@ -867,7 +811,7 @@ namespace QuadeRia.Controls
         private Point MouseDownPoint = new Point();
         private ChildWindowInfo ClickWindowInfo;
         #endregion
-        private int count = 0;/// 为了解决第一次拖动失效的问题
+        private int mouseUpsToSkip = 0;/// 为了解决第一次拖动失效的问题
     }
 
     internal class TitleConverter : MarkupExtension, IValueConverter

@@ -114,7 +114,7 @@ namespace QuadeRia.Controls
         public bool IsLoop { get; set; }
 
         /// <summary>
-        /// Position in ControlList that MoveNext and MoveLast step from. OnKeyDown first resets it
+        /// Position in ControlList that MoveNext and MovePrevious step from. OnKeyDown first resets it
         /// to the checked button, or to -1 when no button is both checked and visible.
         /// </summary>
         private int FocusNavigationIndex;
@@ -129,7 +129,7 @@ namespace QuadeRia.Controls
         /// The first hidden button met while skipping. If a wrapping walk comes back to it, every
         /// other candidate was hidden too, so the recursion stops instead of looping forever.
         /// </summary>
-        private ToggleButton LastFocusFailureControl;
+        private ToggleButton FirstSkippedControl;
 
         public RadioButtonGroup()
         {
@@ -162,9 +162,9 @@ namespace QuadeRia.Controls
                     || (e.Key == Key.Left && Orientation == System.Windows.Controls.Orientation.Horizontal))
             {
                 FocusNavigationIndex = ControlList.FindIndex(IsChecked);
-                // From -1, MoveLast jumps to the last button only when IsLoop is true; otherwise
+                // From -1, MovePrevious jumps to the last button only when IsLoop is true; otherwise
                 // nothing changes.
-                MoveLast();
+                MovePrevious();
                 e.Handled = true;
             }
         }
@@ -205,25 +205,25 @@ namespace QuadeRia.Controls
             if (control.IsVisible)
             {
                 control.IsChecked = true;
-                LastFocusFailureControl = null;
+                FirstSkippedControl = null;
                 return;
             }
 
             // At the last button without wrapping there is nowhere further to go, so the walk ends
             // and the marker is cleared for the next key press.
             if (FocusNavigationIndex == ControlList.Count - 1 && !IsLoop)
-                LastFocusFailureControl = null;
-            else if (LastFocusFailureControl != control)
+                FirstSkippedControl = null;
+            else if (FirstSkippedControl != control)
             {
-                if (LastFocusFailureControl == null)
-                    LastFocusFailureControl = control;
+                if (FirstSkippedControl == null)
+                    FirstSkippedControl = control;
                 MoveNext();
             }
             else
-                LastFocusFailureControl = null;
+                FirstSkippedControl = null;
         }
 
-        private void MoveLast()
+        private void MovePrevious()
         {
             // Unlike MoveNext, this returns for a group with a single button as well as for an
             // empty one.
@@ -239,22 +239,22 @@ namespace QuadeRia.Controls
             if (control.IsVisible)
             {
                 control.IsChecked = true;
-                LastFocusFailureControl = null;
+                FirstSkippedControl = null;
                 return;
             }
 
             // Mirrors MoveNext: the walk stops at the first button unless wrapping is on, and ends
             // when it returns to the first hidden button it recorded.
             if (FocusNavigationIndex == 0 && !IsLoop)
-                LastFocusFailureControl = null;
-            else if (LastFocusFailureControl != control)
+                FirstSkippedControl = null;
+            else if (FirstSkippedControl != control)
             {
-                if (LastFocusFailureControl == null)
-                    LastFocusFailureControl = control;
-                MoveLast();
+                if (FirstSkippedControl == null)
+                    FirstSkippedControl = control;
+                MovePrevious();
             }
             else
-                LastFocusFailureControl = null;
+                FirstSkippedControl = null;
         }
 
         private bool IsChecked(ToggleButton tb)
@@ -288,7 +288,7 @@ namespace QuadeRia.Controls
         {
             ControlList.Clear();
             // Sorted by Index in ascending order; buttons with equal Index are all kept.
-            ControlList.AddRange(NavigationControlList.OrderBy(item => item.Value).ToDictionary(temp => temp.Key, temp => temp.Value).Keys);
+            ControlList.AddRange(NavigationControlList.OrderBy(item => item.Value).ToDictionary(item => item.Key, item => item.Value).Keys);
         }
     }
 }

@@ -95,9 +95,9 @@ namespace QuadeRia.Controls
         private Timer timer = new Timer();
        private  void timer_Elapsed(object sender, ElapsedEventArgs e)
         {
-           CommonDispatcher.Dispatcher.BeginInvoke(new Action(() => GetUsableTime()));
+           CommonDispatcher.Dispatcher.BeginInvoke(new Action(() => UpdateUsableTime()));
         }
-       private void GetUsableTime()
+       private void UpdateUsableTime()
        {
            if (TimeDic != null && TimeDic.Count > 0)
            {
@@ -188,19 +188,19 @@ namespace QuadeRia.Controls
                 Rt7.Visibility = Visibility.Visible;
                 LbTime6.Visibility = Visibility.Visible;
                 LbTime7.Visibility = Visibility.Visible;
-                double a = sizeInfo.NewSize.Width / 270;
-                Rt2.Margin = new Thickness(a * 15, 0, 0, 0);
-                Rt4.Margin = new Thickness(a * 75, 0, 0, 0);
-                Rt6.Margin = new Thickness(a * 195, 0, 0, 0);
-                Rt7.Margin = new Thickness(a * 255, 0, 0, 0);
+                double widthPerMinute = sizeInfo.NewSize.Width / 270;
+                Rt2.Margin = new Thickness(widthPerMinute * 15, 0, 0, 0);
+                Rt4.Margin = new Thickness(widthPerMinute * 75, 0, 0, 0);
+                Rt6.Margin = new Thickness(widthPerMinute * 195, 0, 0, 0);
+                Rt7.Margin = new Thickness(widthPerMinute * 255, 0, 0, 0);
                 LbTime2.Measure(new Size(Double.PositiveInfinity, Double.PositiveInfinity));
-                LbTime2.Margin = new Thickness(a * 15 - LbTime2.ActualWidth / 2, 0, 0, 0);
+                LbTime2.Margin = new Thickness(widthPerMinute * 15 - LbTime2.ActualWidth / 2, 0, 0, 0);
                 LbTime4.Measure(new Size(Double.PositiveInfinity, Double.PositiveInfinity));
-                LbTime4.Margin = new Thickness(a * 75 - LbTime4.ActualWidth / 2, 0, 0, 0);
+                LbTime4.Margin = new Thickness(widthPerMinute * 75 - LbTime4.ActualWidth / 2, 0, 0, 0);
                 LbTime6.Measure(new Size(Double.PositiveInfinity, Double.PositiveInfinity));
-                LbTime6.Margin = new Thickness(a * 195 - LbTime6.ActualWidth / 2, 0, 0, 0);
+                LbTime6.Margin = new Thickness(widthPerMinute * 195 - LbTime6.ActualWidth / 2, 0, 0, 0);
                 LbTime7.Measure(new Size(Double.PositiveInfinity, Double.PositiveInfinity));
-                LbTime7.Margin = new Thickness(a * 255 - LbTime7.ActualWidth / 2, 0, 0, 0);
+                LbTime7.Margin = new Thickness(widthPerMinute * 255 - LbTime7.ActualWidth / 2, 0, 0, 0);
             }
             else
             {
@@ -215,7 +215,7 @@ namespace QuadeRia.Controls
                 LbTime4.Measure(new Size(Double.PositiveInfinity, Double.PositiveInfinity));
                 LbTime4.Margin = new Thickness(sizeInfo.NewSize.Width / 4*3 - LbTime4.ActualWidth / 2, 0, 0, 0);
             }
-            this.GetUsableTime();
+            this.UpdateUsableTime();
             base.OnRenderSizeChanged(sizeInfo);
         }
 
@@ -273,8 +273,7 @@ namespace QuadeRia.Controls
         private void ChangeLabel(TimeSlider slider)
         {
             TimeDic.Clear();
-            char i = this.TickType;
-            switch (i)
+            switch (this.TickType)
             {
                 case 'F':
                     slider.Time1 = "9:15";
@@ -290,14 +289,12 @@ namespace QuadeRia.Controls
                         if (j <= 136)
                         {
                             var date = DateTime.Parse("9:15");
-                            var time = date.AddMinutes((j - 1));
-                            TimeDic[j] = time;
+                            TimeDic[j] = date.AddMinutes((j - 1));
                         }
                         else
                         {
                             var date = DateTime.Parse("13:01");
-                            var time = date.AddMinutes((j - 136 - 1));
-                            TimeDic[j] = time;
+                            TimeDic[j] = date.AddMinutes((j - 136 - 1));
                         }
                     }
                     break;
@@ -312,14 +309,12 @@ namespace QuadeRia.Controls
                         if (j <= 121)
                         {
                             var date = DateTime.Parse("9:30");
-                            var time = date.AddMinutes((j - 1));
-                            TimeDic[j] = time;
+                            TimeDic[j] = date.AddMinutes((j - 1));
                         }
                         else
                         {
                             var date = DateTime.Parse("13:01");
-                            var time = date.AddMinutes((j - 121 - 1));
-                            TimeDic[j] = time;
+                            TimeDic[j] = date.AddMinutes((j - 121 - 1));
                         }
                     }
                     break;
