@@ -245,15 +245,15 @@ namespace QuadeRia.Controls.Charting
                 axis = SlidingLabel.DependentAxis;
             }
 
-            var formattedPosition = axis.Orientation == AxisOrientation.X ? position.X : position.Y;
+            var positionOnAxis = axis.Orientation == AxisOrientation.X ? position.X : position.Y;
 
-            if (formattedPosition > axis.TotalLength || formattedPosition < 0)
+            if (positionOnAxis > axis.TotalLength || positionOnAxis < 0)
             {
                 SlidingLabel.Visibility = Visibility.Hidden;
                 return;
             }
 
-            var value = axis.GetValueAtPosition(formattedPosition);
+            var value = axis.GetValueAtPosition(positionOnAxis);
 
             if (null != value)
             {

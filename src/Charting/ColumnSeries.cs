@@ -79,7 +79,7 @@ namespace QuadeRia.Controls.Charting
                 return;
             }
 
-            var brush = new Pen(LineColor, LineThickness);
+            var pen = new Pen(LineColor, LineThickness);
 
             var points =(from dp in _dataPoints
                            select dp.PlotAreaCoordinate);
@@ -88,7 +88,7 @@ namespace QuadeRia.Controls.Charting
             foreach (var point in points)
             {
                 end = new Point(point.X, RenderSize.Height);
-                QuadeRia.Common.Utils.DrawingHelper.DrawLine(drawingContext, point, end, brush);
+                QuadeRia.Common.Utils.DrawingHelper.DrawLine(drawingContext, point, end, pen);
             }
         }
 
@@ -118,7 +118,7 @@ namespace QuadeRia.Controls.Charting
                 }
             }
 
-            getRange();
+            updateDependentValueRange();
         }
         private void calculateDataPointsPlotAreaCoordinate()
         {
@@ -205,7 +205,7 @@ namespace QuadeRia.Controls.Charting
             }
         }
 
-        private void getRange()
+        private void updateDependentValueRange()
         {
             if (_dataPoints.Count == 0)
             {
@@ -394,9 +394,7 @@ namespace QuadeRia.Controls.Charting
                                         where Math.Round(dp.PlotAreaCoordinate.X, 2) == x
                                         select dp;
 
-            var dataPointOnPosition = seriesWhereEqualesToX.FirstOrDefault();
-
-            return dataPointOnPosition;
+            return seriesWhereEqualesToX.FirstOrDefault();
         }
 
         public object GetNearestDataOnPosition(Point point)

@@ -120,8 +120,7 @@ namespace QuadeRia.Controls.Charting
             if (TargetSeries == null || Cross == null)
                 return;
 
-            Point aPoint = Cross.CrossPoint;
-            Point pointToPlotArea = Cross.TranslatePoint(aPoint, TargetSeries as UIElement);
+            Point pointToPlotArea = Cross.TranslatePoint(Cross.CrossPoint, TargetSeries as UIElement);
             if (e.Key == Key.Left || e.Key == Key.Right)
             {
                 e.Handled = true;

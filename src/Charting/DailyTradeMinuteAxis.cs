@@ -84,7 +84,7 @@ namespace QuadeRia.Controls.Charting
 
             var unitLengh = TotalLength/4;
 
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < _timePointsForTickMarks.Count; i++)
             {
                 var position = unitLengh*i;
                 var tickmarkValue = _timePointsForTickMarks[i];

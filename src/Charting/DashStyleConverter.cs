@@ -22,8 +22,8 @@ namespace QuadeRia.Controls.Charting
         {
             if (value is string)
             {
-                string context1 = (string)value;
-                switch (context1)
+                string text = (string)value;
+                switch (text)
                 {
                     case "Dash":
                         return DashStyles.Dash;
@@ -38,17 +38,16 @@ namespace QuadeRia.Controls.Charting
                 }
 
                 string pattern = @"\b[0-9]*\.?[0-9]+\b";
-                MatchCollection mc = Regex.Matches(context1, pattern);
+                MatchCollection mc = Regex.Matches(text, pattern);
                 if (mc.Count > 0)
                 {
-                    List<double> arr = new List<double>();
+                    List<double> dashes = new List<double>();
                     foreach (var item in mc)
                     {
-                        double value1 = double.Parse(item.ToString(), CultureInfo.InvariantCulture);
-                        arr.Add(value1);
+                        dashes.Add(double.Parse(item.ToString(), CultureInfo.InvariantCulture));
                     }
 
-                    return new DashStyle(arr, 0);
+                    return new DashStyle(dashes, 0);
                 }
             }
             return base.ConvertFrom(context, culture, value);

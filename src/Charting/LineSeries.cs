@@ -43,7 +43,7 @@ namespace QuadeRia.Controls.Charting
         /// </summary>
         protected List<DataPoint> _dataPoints=new List<DataPoint>();
         /// <summary>
-        /// Starts at 0 to 0, the same value getRange sets when the point list is empty.
+        /// Starts at 0 to 0, the same value updateDependentValueRange sets when the point list is empty.
         /// </summary>
         private Common.Range<IComparable> _itemsSourceDependentValueRange=new Common.Range<IComparable>(0d,0d);
         #endregion
@@ -160,7 +160,7 @@ namespace QuadeRia.Controls.Charting
             }
 
             // The range is recomputed only after the full list is built.
-            getRange();
+            updateDependentValueRange();
 
         }
 
@@ -242,7 +242,7 @@ namespace QuadeRia.Controls.Charting
         /// stores them as a range of doubles. The setter then raises the change event if the range
         /// differs.
         /// </summary>
-        private void getRange()
+        private void updateDependentValueRange()
         {
             if (_dataPoints.Count == 0)
             {
@@ -402,8 +402,7 @@ namespace QuadeRia.Controls.Charting
 
         private static void OnDependentAxisChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
-            LineSeries series=(LineSeries)o;
-            series.OnDependentAxisChanged(e);
+            ((LineSeries)o).OnDependentAxisChanged(e);
         }
 
         /// <summary>

@@ -146,12 +146,12 @@ namespace QuadeRia.Controls.Charting
                 return;
             }
 
-            Pen majorTickMarkPen = new Pen(this.MinorTickMarkColor, 1);
-            majorTickMarkPen.Freeze();
+            Pen minorTickMarkPen = new Pen(this.MinorTickMarkColor, 1);
+            minorTickMarkPen.Freeze();
 
             foreach (TickMark tm in _minorTickMarks)
             {
-                drawMinorTickMark(drawingContext, majorTickMarkPen, tm);
+                drawMinorTickMark(drawingContext, minorTickMarkPen, tm);
             }
         }
 
@@ -314,22 +314,22 @@ namespace QuadeRia.Controls.Charting
             {
                 realAxis = SlidingLabel.DependentAxis;
             }
-            double position2;
+            double positionOnAxis;
             if (realAxis.Orientation == AxisOrientation.X)
             {
-                position2 = position.X;
+                positionOnAxis = position.X;
             }
             else
             {
-                position2 = position.Y;
+                positionOnAxis = position.Y;
             }
 
-            if (position2 > realAxis.TotalLength || position2 < 0)
+            if (positionOnAxis > realAxis.TotalLength || positionOnAxis < 0)
             {
                 SlidingLabel.Visibility = Visibility.Collapsed;
                 return;
             }
-            IComparable newValue = realAxis.GetValueAtPosition(position2);
+            IComparable newValue = realAxis.GetValueAtPosition(positionOnAxis);
 
             if (newValue != null)
             {
@@ -337,20 +337,20 @@ namespace QuadeRia.Controls.Charting
                 if (Days != null && Days.Count < TotalDaysCount && ((DateTime)newValue) == Days.Last())
                 {
                     double pos = GetPositionByValue(newValue);
-                    if (position2 > pos)
+                    if (positionOnAxis > pos)
                     {
-                        position2 = pos;
+                        positionOnAxis = pos;
                     }
                 }
                 SlidingLabel.DisplayValue = newValue;
                 updateSlidingLabelSize();
                 if (Orientation == AxisOrientation.Y)
                 {
-                    SlidingLabel.Margin = new Thickness(0, position2 - _slidingLabelHeight / 2, 0, this.ActualHeight - position2 - _slidingLabelHeight / 2);
+                    SlidingLabel.Margin = new Thickness(0, positionOnAxis - _slidingLabelHeight / 2, 0, this.ActualHeight - positionOnAxis - _slidingLabelHeight / 2);
                 }
                 else
                 {
-                    double left = position2 - _slidingLabelWidth / 2;
+                    double left = positionOnAxis - _slidingLabelWidth / 2;
                     if (left < 0)
                     {
                         left = 0;
@@ -386,8 +386,8 @@ namespace QuadeRia.Controls.Charting
         }
         public static void onDaysPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            NDayAxis aa = d as NDayAxis;
-            aa.onDaysPropertyChanged(e);
+            NDayAxis axis = d as NDayAxis;
+            axis.onDaysPropertyChanged(e);
         }
 
         public void onDaysPropertyChanged(DependencyPropertyChangedEventArgs e)
@@ -421,8 +421,8 @@ namespace QuadeRia.Controls.Charting
         }
         public static void onTotalDaysCountPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            NDayAxis aa = d as NDayAxis;
-            aa.onTotalDaysCountPropertyChanged(e);
+            NDayAxis axis = d as NDayAxis;
+            axis.onTotalDaysCountPropertyChanged(e);
         }
 
         public void onTotalDaysCountPropertyChanged(DependencyPropertyChangedEventArgs e)

@@ -108,8 +108,8 @@ namespace QuadeRia.Controls.Charting
         /// <summary>
         /// Computes realRatio as pixels per data unit. It is chosen so that each side of Medium,
         /// plus its margin, fits in half the axis, and the tighter side wins. Example: TotalLength
-        /// 400, TopMargin 20, BottomMargin 40, Medium 50, data 0..80: temp1 = 180/30 = 6 and temp2
-        /// = 160/50 = 3.2, so realRatio is 3.2.
+        /// 400, TopMargin 20, BottomMargin 40, Medium 50, data 0..80: topRatio = 180/30 = 6 and
+        /// bottomRatio = 160/50 = 3.2, so realRatio is 3.2.
         /// </summary>
         private void updateTargetAxisRangeSymmetrically()
         {
@@ -128,9 +128,9 @@ namespace QuadeRia.Controls.Charting
 
             if (dataDoubleRange.Contains(Medium.Value))
             {
-                double temp1 = (halfRange - TopMargin) / (dataDoubleRange.Maximum - Medium.Value);
-                double temp2 = (halfRange - BottomMargin) / (Medium.Value - dataDoubleRange.Minimum);
-                realRatio = Math.Min(temp1, temp2);
+                double topRatio = (halfRange - TopMargin) / (dataDoubleRange.Maximum - Medium.Value);
+                double bottomRatio = (halfRange - BottomMargin) / (Medium.Value - dataDoubleRange.Minimum);
+                realRatio = Math.Min(topRatio, bottomRatio);
             }
             else if (dataDoubleRange.Minimum > Medium.Value)
             {
@@ -143,11 +143,11 @@ namespace QuadeRia.Controls.Charting
                 realRatio = (halfRange - BottomMargin) / (Medium.Value - dataDoubleRange.Minimum);
             }
 
-            // realHalfLength is the whole axis span in data units. In the example it is 400/3.2 =
+            // realLength is the whole axis span in data units. In the example it is 400/3.2 =
             // 125, so the range is -12.5..112.5, and data 0 sits 40 pixels above the bottom.
-            double realHalfLength = totalLength / realRatio;
-            double min = Medium.Value - realHalfLength / 2;
-            double max = Medium.Value + realHalfLength / 2;
+            double realLength = totalLength / realRatio;
+            double min = Medium.Value - realLength / 2;
+            double max = Medium.Value + realLength / 2;
             // A limit on one end mirrors the other end around Medium to keep the range symmetric.
             // For example, Medium 50 with Maximum 100 gives min 0. The Minimum check runs after
             // this and may override it.

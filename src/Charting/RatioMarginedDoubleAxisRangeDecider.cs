@@ -96,9 +96,9 @@ namespace QuadeRia.Controls.Charting
             // pixel-margin decider.
             if (dataDoubleRange.Contains(Medium.Value))
             {
-                double temp1 = (halfRange - topMargin) / (dataDoubleRange.Maximum - Medium.Value);
-                double temp2 = (halfRange - bottomMargin) / (Medium.Value - dataDoubleRange.Minimum);
-                realRatio = Math.Min(temp1, temp2);
+                double topRatio = (halfRange - topMargin) / (dataDoubleRange.Maximum - Medium.Value);
+                double bottomRatio = (halfRange - bottomMargin) / (Medium.Value - dataDoubleRange.Minimum);
+                realRatio = Math.Min(topRatio, bottomRatio);
             }
             else if (dataDoubleRange.Minimum > Medium.Value)
             {
@@ -109,11 +109,11 @@ namespace QuadeRia.Controls.Charting
                 realRatio = (halfRange - bottomMargin) / (Medium.Value - dataDoubleRange.Minimum);
             }
 
-            // realHalfLength is the whole span in data units. Half of it is placed on each side of
+            // realLength is the whole span in data units. Half of it is placed on each side of
             // Medium.
-            double realHalfLength = totalLength / realRatio;
-            double min = Medium.Value - realHalfLength / 2;
-            double max = Medium.Value + realHalfLength / 2;
+            double realLength = totalLength / realRatio;
+            double min = Medium.Value - realLength / 2;
+            double max = Medium.Value + realLength / 2;
             // A limit on one end mirrors the other end around Medium, as 2 × Medium minus the
             // limit, to keep symmetry. The Minimum check runs last and wins.
             if (Maximum != null && Maximum < max)

@@ -85,7 +85,7 @@ namespace QuadeRia.Controls.Charting
         
         public Object DisplayValue
         {
-            get { return (Object)GetValue(DisplayValueProperty); }
+            get { return GetValue(DisplayValueProperty); }
             set { SetValue(DisplayValueProperty, value); }
         }
         public static void onDisplayValuePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

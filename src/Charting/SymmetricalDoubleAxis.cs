@@ -37,10 +37,8 @@ namespace QuadeRia.Controls.Charting
 
             addBottomHalfTickMarks(interval, tickMarks, positionForMedium);
 
-            TickMark tm1 = new TickMark(0, GetValueAtPosition(0));
-            tickMarks.Insert(0, tm1);
-            TickMark tm2 = new TickMark(TotalLength, GetValueAtPosition(TotalLength));
-            tickMarks.Add(tm2);
+            tickMarks.Insert(0, new TickMark(0, GetValueAtPosition(0)));
+            tickMarks.Add(new TickMark(TotalLength, GetValueAtPosition(TotalLength)));
 
             MajorTickMarks = tickMarks;
         }
@@ -99,17 +97,17 @@ namespace QuadeRia.Controls.Charting
                 bottomInterval = bottumLength / bottomCount;
             }
 
-            double rtv = 0;
+            double interval = 0;
             if (topInterval > 0 && bottomInterval > 0)
             {
-                rtv = Math.Min(topInterval, bottomInterval);
+                interval = Math.Min(topInterval, bottomInterval);
             }
             else
             {
-                rtv = Math.Max(topInterval, bottomInterval);
+                interval = Math.Max(topInterval, bottomInterval);
             }
 
-            return rtv;
+            return interval;
         }
 
         protected override void drawTickMarks(DrawingContext drawingContext)
@@ -120,10 +118,9 @@ namespace QuadeRia.Controls.Charting
                 return;
             }
             Pen tickMarkPen = new Pen(this.TickMarkColor, 1);
-            int count = MajorTickMarks.Count;
-            var result = MajorTickMarks.OrderBy(tm => tm.Position);
+            var sortedTickMarks = MajorTickMarks.OrderBy(tm => tm.Position);
 
-            List<TickMark> highValueTMs = result.Where(tm => (double)tm.Value > MediumValue).ToList();
+            List<TickMark> highValueTMs = sortedTickMarks.Where(tm => (double)tm.Value > MediumValue).ToList();
             for (int i = 0; i < highValueTMs.Count; i++)
             {
                 if (!DrawMaxValuesTickMark && i == 0)
@@ -133,13 +130,13 @@ namespace QuadeRia.Controls.Charting
                 drawTickMark(drawingContext, tickMarkPen, TickMarkLabelColorForHighValue, highValueTMs[i]);
             }
 
-            TickMark mediumValueTM = result.Where(tm => (double)tm.Value == MediumValue).FirstOrDefault();
+            TickMark mediumValueTM = sortedTickMarks.Where(tm => (double)tm.Value == MediumValue).FirstOrDefault();
             if (mediumValueTM != null)
             {
                 drawTickMark(drawingContext, tickMarkPen, TickMarkLabelColorForMediumValue, mediumValueTM);
             }
 
-            List<TickMark> lowValueTMs = result.Where(tm => (double)tm.Value < MediumValue).ToList();
+            List<TickMark> lowValueTMs = sortedTickMarks.Where(tm => (double)tm.Value < MediumValue).ToList();
             for (int i = 0; i < lowValueTMs.Count; i++)
             {
                 if (!DrawMinValuesTickMark && i == lowValueTMs.Count - 1)
