@@ -48,9 +48,9 @@ namespace QuadeRia.Controls
             GridHitInfo hi = gridView.CalcHitInfo(gridControl.PointToClient(Control.MousePosition));
             if (hi.HitTest == GridHitTest.ColumnButton && e.Button == MouseButtons.Left)
             {
-                GridViewColumnMenu sc1 = CreateGridMenu(gridView);
+                GridViewColumnMenu menu = CreateGridMenu(gridView);
                 {
-                    sc1.Show(e.Location);
+                    menu.Show(e.Location);
                 }
             }
         }
@@ -131,19 +131,19 @@ namespace QuadeRia.Controls
 
         private void OnUserMenuClick(object sender, EventArgs e)
         {
-            DevExpress.Utils.Menu.DXMenuItem menu = sender as DevExpress.Utils.Menu.DXMenuItem;
+            DevExpress.Utils.Menu.DXMenuItem menuItem = sender as DevExpress.Utils.Menu.DXMenuItem;
 
-            UserMenuInfo menuInfo = menu.Tag as UserMenuInfo;
+            UserMenuInfo menuInfo = menuItem.Tag as UserMenuInfo;
             if (menuInfo == null || menuInfo.GridView == null)
                 return;
 
             GridView gridView = menuInfo.GridView;
-            if (menu.Caption == "列选择")
+            if (menuItem.Caption == "列选择")
             {
                 gridView.ColumnsCustomization();
                 gridView.CustomizationForm.Text = "列选择";
             }
-            else if (menu.Caption == "停止分组" || menu.Caption == "允许分组")
+            else if (menuItem.Caption == "停止分组" || menuItem.Caption == "允许分组")
             {
                 gridView.OptionsView.ShowGroupPanel = !gridView.OptionsView.ShowGroupPanel;
                 foreach (var column in gridView.GroupedColumns.Cast<GridColumn>().ToList())
@@ -151,7 +151,7 @@ namespace QuadeRia.Controls
                     column.UnGroup();
                 }
             }
-            else if (menu.Caption == "数据导出")
+            else if (menuItem.Caption == "数据导出")
             {
                 SaveAllData();
             }
@@ -178,13 +178,13 @@ namespace QuadeRia.Controls
         {
             if (view.GroupedColumns.Count > 0)
             {
-                int index = -1;
-                while (view.IsValidRowHandle(index))
+                int rowHandle = -1;
+                while (view.IsValidRowHandle(rowHandle))
                 {
-                    index--;
+                    rowHandle--;
                 }
 
-                return -index - 1;
+                return -rowHandle - 1;
             }
 
             return 0;
@@ -207,12 +207,12 @@ namespace QuadeRia.Controls
                 myfile = savedialog.FileName;
                 if (!string.IsNullOrEmpty(myfile))
                 {
-                    string format = Path.GetExtension(myfile).ToLower();
-                    if (format == ".xls")
+                    string extension = Path.GetExtension(myfile).ToLower();
+                    if (extension == ".xls")
                     {
                         this.ExportToXls(myfile);
                     }
-                    else if (format == ".xlsx")
+                    else if (extension == ".xlsx")
                     {
                         this.ExportToXlsx(myfile);
                     }
@@ -252,8 +252,8 @@ namespace QuadeRia.Controls
 
         private void OnColMenuClick(object sender, EventArgs e)
         {
-            DevExpress.Utils.Menu.DXMenuItem menu = sender as DevExpress.Utils.Menu.DXMenuItem;
-            ColumnMenuInfo menuInfo = menu.Tag as ColumnMenuInfo;
+            DevExpress.Utils.Menu.DXMenuItem menuItem = sender as DevExpress.Utils.Menu.DXMenuItem;
+            ColumnMenuInfo menuInfo = menuItem.Tag as ColumnMenuInfo;
             if (menuInfo == null)
                 return;
 

@@ -25,41 +25,41 @@ namespace QuadeRia.Controls
 
             protected virtual void DrawEmptyAreaLines(GridViewDrawArgs e)
             {
-                var vi = e.ViewInfo.ViewRects;
-                var emptyRows = vi.EmptyRows;
+                var viewRects = e.ViewInfo.ViewRects;
+                var emptyRows = viewRects.EmptyRows;
                 if (emptyRows.IsEmpty)
                     return;
                 var pen = System.Drawing.SystemPens.ControlDark;
                 //draw vertlines
                 if (View.OptionsView.ShowVertLines)
                 {
-                    foreach (GridColumnInfoArgs i in e.ViewInfo.ColumnsInfo)
+                    foreach (GridColumnInfoArgs columnInfo in e.ViewInfo.ColumnsInfo)
                     {
-                        int right = i.Bounds.Right - 1;
-                        if (i.Column == null || i.Column.Fixed == DevExpress.XtraGrid.Columns.FixedStyle.None)
+                        int right = columnInfo.Bounds.Right - 1;
+                        if (columnInfo.Column == null || columnInfo.Column.Fixed == DevExpress.XtraGrid.Columns.FixedStyle.None)
                         {
-                            if (!vi.FixedLeft.IsEmpty &&
-                                right <= vi.FixedLeft.Right)
+                            if (!viewRects.FixedLeft.IsEmpty &&
+                                right <= viewRects.FixedLeft.Right)
                                 continue;
-                            if (!vi.FixedRight.IsEmpty &&
-                                right >= vi.FixedRight.Left - 3)
+                            if (!viewRects.FixedRight.IsEmpty &&
+                                right >= viewRects.FixedRight.Left - 3)
                                 continue;
                         }
                         e.Graphics.DrawLine(pen, right, emptyRows.Top, right, emptyRows.Bottom);
                     }
-                    if (!vi.FixedRight.IsEmpty)
-                        e.Graphics.DrawLine(pen, vi.FixedRight.Left - 1, emptyRows.Top, vi.FixedRight.Left - 1, emptyRows.Bottom);
+                    if (!viewRects.FixedRight.IsEmpty)
+                        e.Graphics.DrawLine(pen, viewRects.FixedRight.Left - 1, emptyRows.Top, viewRects.FixedRight.Left - 1, emptyRows.Bottom);
                 }
                 //draw horzlines
                 {
                     if (View.OptionsView.ShowHorzLines)
                     {
-                        int rh = e.ViewInfo.MinRowHeight;
-                        int topY = emptyRows.Top + rh;
+                        int rowHeight = e.ViewInfo.MinRowHeight;
+                        int topY = emptyRows.Top + rowHeight;
                         while (topY < emptyRows.Bottom)
                         {
-                            e.Graphics.DrawLine(pen, emptyRows.Left, topY, vi.DataRectRight - 1, topY);
-                            topY += rh;
+                            e.Graphics.DrawLine(pen, emptyRows.Left, topY, viewRects.DataRectRight - 1, topY);
+                            topY += rowHeight;
                         }
                     }
                 }
@@ -68,14 +68,14 @@ namespace QuadeRia.Controls
 
         protected override void OnEnter()
         {
-            if (FocusedRowHandle != int.MinValue)
+            if (FocusedRowHandle != DevExpress.XtraGrid.GridControl.InvalidRowHandle)
             { 
                 base.OnEnter();
             }
         }
         protected override void MakeRowVisibleCore(int rowHandle, bool invalidate)
         {
-            if (rowHandle != int.MinValue)
+            if (rowHandle != DevExpress.XtraGrid.GridControl.InvalidRowHandle)
             {
                 base.MakeRowVisibleCore(rowHandle, invalidate);
             }
@@ -209,7 +209,7 @@ namespace QuadeRia.Controls
 
         protected override int CheckRowHandle(int currentRowHandle, int newRowHandle)
         {
-            if (newRowHandle == int.MinValue) return newRowHandle;
+            if (newRowHandle == DevExpress.XtraGrid.GridControl.InvalidRowHandle) return newRowHandle;
             return base.CheckRowHandle(currentRowHandle, newRowHandle);
         }
     }

@@ -42,10 +42,10 @@ namespace QuadeRia.Controls.TabControl
             XtraTabHitInfo hitInfo = null;
             XtraTabPage targetTabPage = null;
             XtraTabPage draggedTabPage = null;
-            XtraTabPage tempTabPage = null;
-            XtraTabPage sourceTabPage = null;
-            int index1 = 0;
-            int index2 = 0;
+            XtraTabPage movedTabPage = null;
+            XtraTabPage displacedTabPage = null;
+            int draggedIndex = 0;
+            int targetIndex = 0;
 
             hitInfo = CalcHitInfo(PointToClient(new Point(drgevent.X, drgevent.Y)));
             if (hitInfo.Page == null) hitInfo.Page = TabPages.Last();
@@ -56,18 +56,18 @@ namespace QuadeRia.Controls.TabControl
 
                 draggedTabPage = (XtraTabPage)drgevent.Data.GetData(typeof(XtraTabPage));
 
-                index1 = FindIndex(draggedTabPage);
-                index2 = FindIndex(targetTabPage);
+                draggedIndex = FindIndex(draggedTabPage);
+                targetIndex = FindIndex(targetTabPage);
 
-                if (index1 != -1 && index1 != index2)
+                if (draggedIndex != -1 && draggedIndex != targetIndex)
                 {
-                    tempTabPage = TabPages[index1];
-                    sourceTabPage = TabPages[index2];
+                    movedTabPage = TabPages[draggedIndex];
+                    displacedTabPage = TabPages[targetIndex];
 
-                    TabPages.Move(index2, tempTabPage);
-                    TabPages.Move(index1, sourceTabPage);
+                    TabPages.Move(targetIndex, movedTabPage);
+                    TabPages.Move(draggedIndex, displacedTabPage);
 
-                    SelectedTabPage = tempTabPage;
+                    SelectedTabPage = movedTabPage;
                 }
 
             }

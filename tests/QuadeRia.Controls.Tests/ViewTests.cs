@@ -139,7 +139,7 @@ namespace QuadeRia.Controls.Tests
             view.FocusedRowHandle = GridControl.InvalidRowHandle;
             grid.RaiseEnter();
 
-            Assert.Equal(int.MinValue, view.FocusedRowHandle);
+            Assert.Equal(GridControl.InvalidRowHandle, view.FocusedRowHandle);
             Assert.Equal(0, view.TopRowIndex);
             Assert.Equal(GridHitTest.RowCell, view.CalcHitInfo(new Point(100, ((GridViewInfo)view.GetViewInfo()).ViewRects.Rows.Top + 5)).HitTest);
         }

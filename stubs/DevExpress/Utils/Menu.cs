@@ -80,13 +80,12 @@ namespace DevExpress.Utils.Menu
             var strip = new ContextMenuStrip { Name = StripName };
             foreach (DXMenuItem item in Items)
             {
-                DXMenuItem menuItem = item;
                 var stripItem = new ToolStripMenuItem(item.Caption, item.Image);
                 var checkItem = item as DXMenuCheckItem;
                 stripItem.Checked = checkItem != null && checkItem.Checked;
                 stripItem.Click += delegate
                 {
-                    menuItem.OnClick();
+                    item.OnClick();
                     control.Invalidate();
                 };
                 strip.Items.Add(stripItem);
