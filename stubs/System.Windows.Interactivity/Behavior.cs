@@ -25,10 +25,6 @@ namespace System.Windows.Interactivity
 
         internal void Detach()
         {
-            if (_associatedObject == null)
-            {
-                return;
-            }
             OnDetaching();
             _associatedObject = null;
         }

@@ -19,10 +19,6 @@ namespace System.Windows.Interactivity
 
         public static BehaviorCollection GetBehaviors(DependencyObject obj)
         {
-            if (obj == null)
-            {
-                throw new ArgumentNullException("obj");
-            }
             var behaviors = (BehaviorCollection)obj.GetValue(BehaviorsProperty);
             if (behaviors == null)
             {
